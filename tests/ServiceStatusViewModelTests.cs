@@ -10,11 +10,9 @@ namespace WeldaNix.Tests
     {
         // On Windows the Run key always exists; the scope makes it where it doesn't.
         private readonly RegistryScope run = new RegistryScope(Registry.CurrentUser, @"Software\Microsoft\Windows\CurrentVersion\Run", "WeldaNix");
-        private readonly RegistryScope user = new RegistryScope(Registry.CurrentUser, @"SOFTWARE\Fennotor AS\SyncTray", "AutoShowStatusWindow", "EnablePopupNotifications");
 
         public void Dispose()
         {
-            user.Dispose();
             run.Dispose();
         }
 
@@ -37,19 +35,21 @@ namespace WeldaNix.Tests
         public void SettingsPassThrough_RaisesPropertyChangedOnlyOnARealChange()
         {
             var settings = new SyncTraySettings();
+            var autoShow = settings.AutoShowStatusWindow;
+            var popup = settings.IsPopupNotificationEnabled;
             var viewModel = new ServiceStatusViewModel(settings);
             var changed = new List<string>();
             viewModel.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
 
-            viewModel.AutoShowStatusWindow = false;
-            viewModel.IsPopupNotificationEnabled = true;
+            viewModel.AutoShowStatusWindow = autoShow;
+            viewModel.IsPopupNotificationEnabled = popup;
             Assert.Empty(changed);
 
-            viewModel.AutoShowStatusWindow = true;
-            viewModel.IsPopupNotificationEnabled = false;
+            viewModel.AutoShowStatusWindow = !autoShow;
+            viewModel.IsPopupNotificationEnabled = !popup;
             Assert.Equal(new[] { "AutoShowStatusWindow", "IsPopupNotificationEnabled" }, changed);
-            Assert.True(settings.AutoShowStatusWindow);
-            Assert.False(settings.IsPopupNotificationEnabled);
+            Assert.Equal(!autoShow, settings.AutoShowStatusWindow);
+            Assert.Equal(!popup, settings.IsPopupNotificationEnabled);
         }
     }
 }
