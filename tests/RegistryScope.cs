@@ -29,10 +29,11 @@ namespace WeldaNix.Tests
             var parts = path.Split('\\');
             for (var count = 1; count <= parts.Length && firstMissingPath == null; count++)
             {
-                using (var key = hive.OpenSubKey(string.Join("\\", parts, 0, count)))
+                var partPath = string.Join("\\", parts, 0, count);
+                using (var key = hive.OpenSubKey(partPath))
                 {
                     if (key == null)
-                        firstMissingPath = string.Join("\\", parts, 0, count);
+                        firstMissingPath = partPath;
                 }
             }
 
