@@ -84,19 +84,31 @@ namespace WeldaNix.Views
 
             async Task RunShutdownAsync()
             {
-
-                ipcHandler.ShutdownService();
-                // Any exception here, including the process having already exited, ends the task
+                // A failed request goes to Error, and the wait below still tells whether the
+                // service has stopped. Kill remains for a service that keeps running.
+                try
+                {
+                    ipcHandler.ShutdownService();
+                }
+                catch (Exception ex)
+                {
+                    Error?.Invoke(this, new ErrorEventArgs(ex, "En feil oppstod ved stopping av service!"));
+                }
+                // Any exception here, such as the process having already exited, ends the task
                 // faulted. The continuation still runs and raises ServiceStopped.
-                await Process.GetProcessById(_serviceProcessId).WaitForExitAsync();
-
+                using (var process = Process.GetProcessById(_serviceProcessId))
+                {
+                    await process.WaitForExitAsync();
+                }
             }
 
+            // The continuation is posted to the caller's (UI) thread, so subscribers may touch
+            // windows, and it runs only after the task is stored here.
             _stopServiceTask = RunShutdownAsync().ContinueWith(task =>
             {
                 _stopServiceTask = null;
-                ServiceStopped?.Invoke(this, EventArgs.Empty);
-            });
+                RaiseServiceStopped();
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         /// <summary>
@@ -107,17 +119,31 @@ namespace WeldaNix.Views
         {
             try
             {
-                Process process = Process.GetProcessById(_serviceProcessId);
-                process.CloseMainWindow();
-                if (process.WaitForExit(5000) == false)
-                    process.Kill();
-                process.WaitForExit();
-                ServiceStopped?.Invoke(this, EventArgs.Empty);
+                using (Process process = Process.GetProcessById(_serviceProcessId))
+                {
+                    process.CloseMainWindow();
+                    if (process.WaitForExit(5000) == false)
+                        process.Kill();
+                    process.WaitForExit();
+                }
+                RaiseServiceStopped();
             }
             catch (Exception ex)
             {
                 Error?.Invoke(this, new ErrorEventArgs(ex, "En feil oppstod ved tvangsavslutting av service!"));
             }
+        }
+
+        /// <summary>
+        /// Raised once, by whichever of the graceful stop and Kill sees the service end first. The
+        /// spinner stops with it, so a stopped timer tells that it has been raised.
+        /// </summary>
+        private void RaiseServiceStopped()
+        {
+            if (!_dotTimer.IsEnabled)
+                return;
+            _dotTimer.Stop();
+            ServiceStopped?.Invoke(this, EventArgs.Empty);
         }
 
 
