@@ -4,6 +4,7 @@ using WeldaNix.Views;
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Threading;
 using System.Windows.Forms;
@@ -483,8 +484,12 @@ namespace WeldaNix
             }));
         }
 
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr handle);
+
         private void UpdateTrayIcon()
         {
+            var previousIcon = NotifyIcon.Icon;
             // Priority order: disconnected is red, syncing is blue, up to 3 seconds after
             // completion is green, else neutral. Before any sync the completion time is
             // DateTimeOffset.MinValue, so the icon is neutral.
@@ -503,6 +508,13 @@ namespace WeldaNix
             else
             {
                 NotifyIcon.Icon = System.Drawing.Icon.FromHandle(Resources.sync_sys_tray_neutral.GetHicon());
+            }
+
+            // An icon from FromHandle does not own the handle that GetHicon made, so the replaced
+            // one's handle is destroyed here.
+            if (previousIcon != null)
+            {
+                DestroyIcon(previousIcon.Handle);
             }
         }
 
