@@ -37,7 +37,7 @@ namespace WeldaNix
 
             // A name without a Global prefix lives in the session namespace. This gives one copy
             // per logon session, matching the per-session pipe address.
-            using (var mutex = new Mutex(true, "WeldaNix"))
+            using (var mutex = new Mutex(false, "WeldaNix"))
             {
                 // False means another process holds the mutex. The commands are forwarded to that
                 // copy and this launch exits without a window.

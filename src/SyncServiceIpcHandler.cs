@@ -75,7 +75,6 @@ namespace WeldaNix
                 var status = _serviceControlChannel.GetSyncStatus();
                 var progress = _serviceControlChannel.GetSyncProgress();
                 StatusChanged?.Invoke(this, new StatusChangedEventArgs { StatusChange = new SyncStatusChange(SyncStatusChangeType.OverallStatus, status) });
-                StatusChanged?.Invoke(this, new StatusChangedEventArgs { StatusChange = new SyncStatusChange(SyncStatusChangeType.OverallStatus, status) });
                 Progress?.Invoke(this, new ProgressEventArgs { Progress = progress });
 
                 _serviceControlChannel.SubscribeEvents();
