@@ -33,11 +33,12 @@ namespace WeldaNix
         /// </summary>
         private bool IsAutoStartEnabled()
         {
-            var key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run");
+            using (var key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
+            {
+                var value = key.GetValue(RunValueName);
 
-            var value = key.GetValue(RunValueName);
-
-            return value != null && value.Equals(MyExecutablePath);
+                return value != null && value.Equals(MyExecutablePath);
+            }
         }
         private const string RunValueName = "WeldaNix";
 
@@ -47,19 +48,21 @@ namespace WeldaNix
         /// </summary>
         private void SetAutoStart(bool state)
         {
-            var key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run",true);
-            if (state)
-                key.SetValue(RunValueName, MyExecutablePath);
-            else
+            using (var key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run",true))
             {
-                // DeleteValue throws ArgumentException when the value is absent, so turning
-                // auto-start off when it was never on does nothing.
-                try
+                if (state)
+                    key.SetValue(RunValueName, MyExecutablePath);
+                else
                 {
-                    key.DeleteValue(RunValueName);
-                }
-                catch (ArgumentException)
-                {
+                    // DeleteValue throws ArgumentException when the value is absent, so turning
+                    // auto-start off when it was never on does nothing.
+                    try
+                    {
+                        key.DeleteValue(RunValueName);
+                    }
+                    catch (ArgumentException)
+                    {
+                    }
                 }
             }
         }

@@ -71,25 +71,25 @@ namespace WeldaNix
         /// </summary>
         public void LoadSettings()
         {
-            var machineRegistryKey = Registry.LocalMachine.OpenSubKey(RegistryKeyPath);
-            var userRegistryKey = Registry.CurrentUser.OpenSubKey(RegistryKeyPath);
+            using (var machineRegistryKey = Registry.LocalMachine.OpenSubKey(RegistryKeyPath))
+            using (var userRegistryKey = Registry.CurrentUser.OpenSubKey(RegistryKeyPath))
+            {
+                // Assigned through the setters, so listeners are notified during loading.
+                AutoShowStatusWindow = false;
+                if (machineRegistryKey != null)
+                    AutoShowStatusWindow = GetBoolValue(machineRegistryKey, AutoShowStatusWindowValueName, AutoShowStatusWindow);
+
+                if (userRegistryKey != null)
+                    AutoShowStatusWindow = GetBoolValue(userRegistryKey, AutoShowStatusWindowValueName, AutoShowStatusWindow);
 
 
-            // Assigned through the setters, so listeners are notified during loading.
-            AutoShowStatusWindow = false;
-            if (machineRegistryKey != null)
-                AutoShowStatusWindow = GetBoolValue(machineRegistryKey, AutoShowStatusWindowValueName, AutoShowStatusWindow);
+                IsPopupNotificationEnabled = true;
+                if (machineRegistryKey != null)
+                    IsPopupNotificationEnabled = GetBoolValue(machineRegistryKey, EnablePopupNotificationsValueName, IsPopupNotificationEnabled);
 
-            if (userRegistryKey != null)
-                AutoShowStatusWindow = GetBoolValue(userRegistryKey, AutoShowStatusWindowValueName, AutoShowStatusWindow);
-
-
-            IsPopupNotificationEnabled = true;
-            if (machineRegistryKey != null)
-                IsPopupNotificationEnabled = GetBoolValue(machineRegistryKey, EnablePopupNotificationsValueName, IsPopupNotificationEnabled);
-
-            if (userRegistryKey != null)
-                IsPopupNotificationEnabled = GetBoolValue(userRegistryKey, EnablePopupNotificationsValueName, IsPopupNotificationEnabled);
+                if (userRegistryKey != null)
+                    IsPopupNotificationEnabled = GetBoolValue(userRegistryKey, EnablePopupNotificationsValueName, IsPopupNotificationEnabled);
+            }
         }
 
         /// <summary>
@@ -98,10 +98,11 @@ namespace WeldaNix
         /// </summary>
         public void SaveSettings()
         {
-            var userRegistryKey = Registry.CurrentUser.CreateSubKey(RegistryKeyPath);
-            
-            userRegistryKey?.SetValue(AutoShowStatusWindowValueName, AutoShowStatusWindow ? 1 : 0);
-            userRegistryKey?.SetValue(EnablePopupNotificationsValueName, IsPopupNotificationEnabled ? 1 : 0);
+            using (var userRegistryKey = Registry.CurrentUser.CreateSubKey(RegistryKeyPath))
+            {
+                userRegistryKey?.SetValue(AutoShowStatusWindowValueName, AutoShowStatusWindow ? 1 : 0);
+                userRegistryKey?.SetValue(EnablePopupNotificationsValueName, IsPopupNotificationEnabled ? 1 : 0);
+            }
         }
 
         protected void RaisePropertyChanged(PropertyChangedEventArgs eventArgs)

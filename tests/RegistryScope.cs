@@ -46,6 +46,18 @@ namespace WeldaNix.Tests
             }
         }
 
+        /// <summary>
+        /// Reads through a new handle: under Mono, once a handle on the path has closed, Key no
+        /// longer sees what later handles write.
+        /// </summary>
+        public object GetValue(string name)
+        {
+            using (var key = hive.OpenSubKey(path))
+            {
+                return key.GetValue(name);
+            }
+        }
+
         public void Dispose()
         {
             Key.Dispose();

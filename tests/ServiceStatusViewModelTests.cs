@@ -23,11 +23,11 @@ namespace WeldaNix.Tests
             Assert.False(viewModel.AutoStart);
 
             viewModel.AutoStart = true;
-            Assert.Equal(Process.GetCurrentProcess().MainModule.FileName, run.Key.GetValue("WeldaNix"));
+            Assert.Equal(Process.GetCurrentProcess().MainModule.FileName, run.GetValue("WeldaNix"));
             Assert.True(new ServiceStatusViewModel(new SyncTraySettings()).AutoStart);
 
             viewModel.AutoStart = false;
-            Assert.Null(run.Key.GetValue("WeldaNix"));
+            Assert.Null(run.GetValue("WeldaNix"));
             Assert.False(new ServiceStatusViewModel(new SyncTraySettings()).AutoStart);
         }
 

@@ -44,8 +44,8 @@ namespace WeldaNix.Tests
 
             settings.SaveSettings();
 
-            Assert.Equal(1, user.Key.GetValue("AutoShowStatusWindow"));
-            Assert.Equal(0, user.Key.GetValue("EnablePopupNotifications"));
+            Assert.Equal(1, user.GetValue("AutoShowStatusWindow"));
+            Assert.Equal(0, user.GetValue("EnablePopupNotifications"));
             var loaded = new SyncTraySettings();
             Assert.True(loaded.AutoShowStatusWindow);
             Assert.False(loaded.IsPopupNotificationEnabled);
