@@ -84,9 +84,9 @@ namespace WeldaNix
                 ServiceHost sh = new ServiceHost(this);
 
                 // Only processes running as the same Windows user may call the forwarded commands.
-                var secPrincipal = new CurrentUserOnlyAuthorizationManager();
+                var authorizationManager = new CurrentUserOnlyAuthorizationManager();
 
-                sh.Authorization.ServiceAuthorizationManager = secPrincipal;
+                sh.Authorization.ServiceAuthorizationManager = authorizationManager;
                 // Named pipes are local to this machine; the address is computed identically by a
                 // second launch.
                 sh.AddServiceEndpoint(typeof(IWeldaNixIpc), new NetNamedPipeBinding(), ipcTrayEndpoint);
@@ -119,7 +119,7 @@ namespace WeldaNix
             // Example: 12, 40 and key A1 give "12 av 40: A1".
             if (progress.CurrentRecord > 0)
             {
-                ViewModel.Record = progress.CurrentRecord.ToString() + " av " + progress.RecordCount.ToString() + ": " + progress.CurrentRecordKey;
+                ViewModel.Record = progress.CurrentRecord + " av " + progress.RecordCount + ": " + progress.CurrentRecordKey;
             }
             else
             {
@@ -143,9 +143,9 @@ namespace WeldaNix
 
                     break;
                 case SyncStatusChangeType.StepProgress:
-                    // The float casts avoid integer division, which would give 0 for every step
+                    // The float cast avoids integer division, which would give 0 for every step
                     // below the count. Example: step 3 of 8 gives 37.5, truncated to 37.
-                    SetProgress((int)(((float)status.CurrentStep / (float)status.StepCount) * 100));
+                    SetProgress((int)(((float)status.CurrentStep / status.StepCount) * 100));
                     break;
                 case SyncStatusChangeType.Complete:
                     SetProgress(100);
@@ -164,7 +164,7 @@ namespace WeldaNix
             {
                 case SyncState.Running:
                     _isSyncing = true;
-                    AddMessage("" + syncStateInfo.SyncTrayWinCaption + " synk startet. Klient " + syncStateInfo.ClientNo + " år " + syncStateInfo.ClientYear + ".");
+                    AddMessage(syncStateInfo.SyncTrayWinCaption + " synk startet. Klient " + syncStateInfo.ClientNo + " år " + syncStateInfo.ClientYear + ".");
                     PopupWindow.ChangeBgImage(syncStateInfo.SyncTrayBgImagePath);
                     ViewModel.Type = syncStateInfo.SyncTrayWinCaption;
                     ViewModel.Client = "Klient " + syncStateInfo.ClientNo + " år " + syncStateInfo.ClientYear;
@@ -185,7 +185,7 @@ namespace WeldaNix
                     ViewModel.Client = "";
                     ViewModel.Status = "";
                     ViewModel.Record = "";
-                    AddMessage("" + syncStateInfo.SyncTrayWinCaption + " synk ferdig.");
+                    AddMessage(syncStateInfo.SyncTrayWinCaption + " synk ferdig.");
                     break;
             }
 
