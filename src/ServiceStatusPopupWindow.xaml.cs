@@ -103,19 +103,19 @@ namespace WeldaNix
         public void  ChangeBgImage(string inBgFileName)
         {
             // Records the last step reached, for the error dialog.
-            string tmpVTmsg = "0";
+            string tmpPosition = "0";
             string alriDorRoot = (new DirectoryInfo(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location)).Parent).FullName;
-            tmpVTmsg = "1";
+            tmpPosition = "1";
             string tmpFullFileName = "";
             try
             {
-                tmpVTmsg = "2";
+                tmpPosition = "2";
                 if (inBgFileName != null)
                 {
 
                     if (inBgFileName != "")
                     {
-                        tmpVTmsg = "3; " + inBgFileName.Trim();
+                        tmpPosition = "3; " + inBgFileName.Trim();
                         tmpFullFileName = inBgFileName.Replace("{AlriDorRoot}", alriDorRoot);
                         if (File.Exists(tmpFullFileName))
                         {
@@ -124,7 +124,7 @@ namespace WeldaNix
                             if (objDefaultImageSource == null)
                                 objDefaultImageSource = bg_Image.Source;
                             
-                            tmpVTmsg = "4; " + tmpFullFileName.Trim();
+                            tmpPosition = "4; " + tmpFullFileName.Trim();
                             bg_Image.Source = new BitmapImage(new Uri(tmpFullFileName));
                         }
                     }
@@ -148,7 +148,7 @@ namespace WeldaNix
             {
                 // Errors are shown here and never reach the caller, which is Form1's state-change
                 // handler.
-                WpfMessageBox.Show(ex.ToString() + "\nPosition: " + tmpVTmsg, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                WpfMessageBox.Show(ex.ToString() + "\nPosition: " + tmpPosition, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
     }
