@@ -12,8 +12,7 @@ namespace WeldaNix
         public string GetIpcEndpoint()
         {
             var processSessionId = Process.GetCurrentProcess().SessionId;
-            var ipcEndpoint = $"net.pipe://localhost/WeldaNix_{Environment.UserName}_{processSessionId}";
-            return ipcEndpoint;
+            return $"net.pipe://localhost/WeldaNix_{Environment.UserName}_{processSessionId}";
         }
     }
 }
